@@ -167,6 +167,15 @@ namespace Kvaser.Kvmlib
           return KmfOpen(filename, out status, deviceType);
         }
 
+        unsafe public static Handle KmfOpen(string filename, out Status status, DeviceType deviceType)
+        {
+            int s;
+            Handle h = new Handle();
+            h.handle = KvmlibNative.kvmKmfOpen(filename, out s, (int)deviceType);
+            status = (Status)s;
+            return h;
+        }
+
         unsafe public static Status Close(Handle h)
         {
             return (Status)(KvmlibNative.kvmClose(h.handle));
@@ -213,6 +222,31 @@ namespace Kvaser.Kvmlib
             return LogFileReadEvent(h, out e);
         }
 
+        unsafe public static Status LogFileReadEvent(Handle h, out Log e)
+        {
+            KvmlibNative.kvmLogEvent n;
+            Status status = (Status)(KvmlibNative.kvmLogFileReadEvent(h.handle, out n));
+            e = null;
+            if (status != Status.OK)
+                return status;
+            switch ((Type)n.type)
+            {
+                case Type.MSG:
+                    e = new LogMsg { id = n.id, timeStamp = n.timeStamp, channel = n.channel, dlc = n.dlc, flags = n.flags, data = new Span<byte>(n.data, n.dlc).ToArray() };
+                    break;
+                case Type.CLOCK:
+                    e = new LogRtcClock { calendarTime = n.calendarTime, timeStamp = n.timeStamp };
+                    break;
+                case Type.TRIGGER:
+                    e = new LogTrigger { type = n.trigType, preTrigger = n.preTrigger, postTrigger = n.postTrigger, trigMask = n.trigMask, timeStamp = n.timeStamp };
+                    break;
+                case Type.VERSION:
+                    e = new LogVersion { lioMajor = n.lioMajor, lioMinor = n.lioMinor, fwMajor = n.fwMajor, fwMinor = n.fwMinor, fwBuild = n.fwBuild, serialNumber = n.serialNumber, eanHi = n.eanHi, eanLo = n.eanLo };
+                    break;
+            }
+            return status;
+        }
+
         [Obsolete("use LogFileDeleteAll instead")]
         unsafe public static Status ClearDataDisk(Handle h)
         {
@@ -252,10 +286,25 @@ namespace Kvaser.Kvmlib
             return KmfReadConfig(h, out buf);
         }
 
+        unsafe public static Status KmfReadConfig(Handle h, out byte[] buf)
+        {
+            uint length;
+            Status status = (Status)(KvmlibNative.kvmKmfReadConfig(h.handle, null, 0, out length));
+            buf = new byte[length];
+            if (status == Status.OK)
+                status = (Status)(KvmlibNative.kvmKmfReadConfig(h.handle, buf, length, out length));
+            return status;
+        }
+
         [Obsolete("use KmfWriteConfig instead")]
         public static Status WriteConfig(Handle h, byte[] buf)
         {
             return KmfWriteConfig(h, buf);
+        }
+
+        unsafe public static Status KmfWriteConfig(Handle h, byte[] buf)
+        {
+            return (Status)(KvmlibNative.kvmKmfWriteConfig(h.handle, buf, unchecked((uint)(buf.Length))));
         }
 
         [Obsolete("use KmfGetDbaseFile instead")]
@@ -264,10 +313,23 @@ namespace Kvaser.Kvmlib
             return KmfGetDbaseFile(h, path, out filenamebuf);
         }
 
+        unsafe public static Status KmfGetDbaseFile(Handle h, string path, out string filenamebuf)
+        {
+            System.Text.StringBuilder name = new System.Text.StringBuilder(260);
+            Status status = (Status)(KvmlibNative.kvmKmfGetDbaseFile(h.handle, path, name, name.Capacity));
+            filenamebuf = name.ToString();
+            return status;
+        }
+
         [Obsolete("use KmfPutDbaseFile instead")]
         public static Status PutDbaseFile(Handle h, string filename)
         {
             return KmfPutDbaseFile(h, filename);
+        }
+
+        unsafe public static Status KmfPutDbaseFile(Handle h, string filename)
+        {
+            return (Status)(KvmlibNative.kvmKmfPutDbaseFile(h.handle, filename));
         }
 
         [Obsolete("use KmfEraseDbaseFile instead")]
@@ -279,6 +341,15 @@ namespace Kvaser.Kvmlib
         unsafe public static Status KmfEraseDbaseFile(Handle h, int filenumber)
         {
             return (Status)(KvmlibNative.kvmKmfEraseDbaseFile(h.handle));
+        }
+
+        unsafe public static Handle KmeOpenFile(string filename, out Status status, int fileType)
+        {
+            int s;
+            Handle h = new Handle();
+            h.handle = KvmlibNative.kvmKmeOpenFile(filename, out s, fileType);
+            status = (Status)s;
+            return h;
         }
 
         unsafe public static Status KmeCloseFile(Handle h)
