@@ -108,4 +108,74 @@ public class DiskTests : IDisposable
         Assert.Equal(Status.OK, EraseDbaseFile(Open(path), 0));
         Assert.Equal(new[] { "KMF 1 0 0", "RTC 1" }, File.ReadAllLines(path));
     }
+
+    [Fact]
+    public void ReadLogGivesEveryEventThenEof()
+    {
+        Handle h = Open(Disk("KMF 1 0 0", Events[0], "RTC 9", Events[1], Events[2], Events[3]));
+        Log e;
+        Assert.Equal(Status.OK, LogFileReadEvent(h, out e));
+        LogMsg m = Assert.IsType<LogMsg>(e);
+        Assert.Equal((291, 10L, 1, 3, 4, "0A0B0C"), (m.id, m.timeStamp, m.channel, m.dlc, m.flags, Convert.ToHexString(m.data)));
+        Assert.Equal(Status.OK, LogReadEvent(h, out e));
+        LogRtcClock c = Assert.IsType<LogRtcClock>(e);
+        Assert.Equal((20L, 1700000000), (c.timeStamp, c.calendarTime));
+        Assert.Equal(Status.OK, LogFileReadEvent(h, out e));
+        LogTrigger t = Assert.IsType<LogTrigger>(e);
+        Assert.Equal((30L, 1, 2, 3, 4), (t.timeStamp, t.type, t.preTrigger, t.postTrigger, t.trigMask));
+        Assert.Equal(Status.OK, LogFileReadEvent(h, out e));
+        LogVersion v = Assert.IsType<LogVersion>(e);
+        Assert.Equal(new uint[] { 1, 2, 3, 4, 5, 6, 7, 8 }, new[] { v.lioMajor, v.lioMinor, v.fwMajor, v.fwMinor, v.fwBuild, v.serialNumber, v.eanHi, v.eanLo });
+        Assert.Equal(Status.EOF, LogFileReadEvent(h, out e));
+        Assert.Null(e);
+        LogFileDismount(h);
+        Assert.Equal(Status.OK, LogFileReadEvent(h, out e));
+        Assert.IsType<LogMsg>(e);
+        LogCloseFile(h);
+        Assert.Equal(Status.OK, LogFileDeleteAll(h));
+        Assert.Equal(Status.EOF, LogFileReadEvent(h, out e));
+    }
+
+    [Fact]
+    public void ConfigReadsBackOnALaterHandle()
+    {
+        string path = Disk("KMF 1 0 0");
+        byte[] config = new byte[1000], back;
+        new Random(1).NextBytes(config);
+        Assert.Equal(Status.OK, KmfWriteConfig(Open(path), config));
+        Assert.Equal(Status.OK, KmfReadConfig(Open(path), out back));
+        Assert.Equal(config, back);
+        Assert.Equal(Status.OK, WriteConfig(Open(path), new byte[] { 1, 0 }));
+        Assert.Equal(Status.OK, ReadConfig(Open(path), out back));
+        Assert.Equal(new byte[] { 1, 0 }, back);
+    }
+
+    [Fact]
+    public void DbasePutGetErase()
+    {
+        Handle h = Open(Disk("KMF 1 0 0"));
+        string file = Path.Combine(dir, "can.dbc"), to = Directory.CreateDirectory(Path.Combine(dir, "to")).FullName, name;
+        File.WriteAllBytes(file, new byte[] { 0, 1, 255, 10 });
+        Assert.Equal(Status.OK, KmfPutDbaseFile(h, file));
+        Assert.Equal(Status.OK, KmfGetDbaseFile(h, to, out name));
+        Assert.Equal("can.dbc", name);
+        Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(to, name)));
+        Assert.Equal(Status.OK, KmfEraseDbaseFile(h, 0));
+        Assert.Equal(Status.ERR_FILE_NOT_FOUND, GetDbaseFile(h, to, out name));
+        Assert.Equal(Status.ERR_FILE_NOT_FOUND, PutDbaseFile(h, Path.Combine(dir, "none.dbc")));
+    }
+
+    [Fact]
+    public void KmeOpenAndClose()
+    {
+        string path = Disk();
+        Status status;
+        Handle h = KmeOpenFile(path, out status, FILE_TYPE_KME50);
+        Assert.Equal(Status.OK, status);
+        Assert.Equal(Status.OK, KmeCloseFile(h));
+        KmeOpenFile(Path.Combine(dir, "none.kme"), out status, FILE_TYPE_KME24);
+        Assert.Equal(Status.ERR_FILE_NOT_FOUND, status);
+        KmeOpenFile(path, out status, FILE_TYPE_KME50 + 1);
+        Assert.Equal(Status.ERR_PARAM, status);
+    }
 }
