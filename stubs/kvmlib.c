@@ -228,8 +228,9 @@ int kvmKmfEraseDbaseFile(Disk *d) { return rewrite(d, 1 << DBASE, NULL); }
 
 void *kvmKmeOpenFile(const char *filename, int *status, int fileType)
 {
-  FILE *f = fileType < 0 || fileType > 3 ? NULL : fopen(filename, "rb");
-  *status = fileType < 0 || fileType > 3 ? ERR_PARAM : f ? OK : ERR_FILE_NOT_FOUND;
+  int known = fileType >= 0 && fileType <= 3;
+  FILE *f = known ? fopen(filename, "rb") : NULL;
+  *status = !known ? ERR_PARAM : f ? OK : ERR_FILE_NOT_FOUND;
   return f;
 }
 
