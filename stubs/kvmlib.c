@@ -1,5 +1,5 @@
 /* Stand-in for Kvaser's native kvmlib and the Memorator device with its memory card, written
-   from the callers in src/Kvmlib.XInterface.cs. One handle is one open disk: a plain text file,
+   from the callers in src/KvmlibNative.cs. One handle is one open disk: a plain text file,
    one record a line, fields split by one space (see README.md). Every call reads the file anew,
    and a call that changes the disk writes it at once. */
 #include <stdio.h>
