@@ -195,14 +195,12 @@ namespace Kvaser.Kvmlib
         [Obsolete("use DeviceFormat instead")]
         unsafe public static Status FormatDisk(Handle h, int fat32, int reserveSpace, int dbaseSpace)
         {
-            int e = (fat32 != 0) ? 1 : 0;
-            int fat32___tmp = e;
-            return (Status)(KvmlibNative.kvmDeviceFormatDisk(h.handle, fat32___tmp, unchecked((uint)(reserveSpace)), unchecked((uint)(dbaseSpace))));
+            return (Status)(KvmlibNative.kvmDeviceFormatDisk(h.handle, (fat32 != 0) ? 1 : 0, unchecked((uint)(reserveSpace)), unchecked((uint)(dbaseSpace))));
         }
 
         unsafe public static Status DeviceFormatDisk(Handle h, int filesystem, int reserveSpace, int dbaseSpace)
         {
-            return (Status)(KvmlibNative.kvmDeviceFormatDisk(h.handle, unchecked((int)(filesystem)), unchecked((uint)(reserveSpace)), unchecked((uint)(dbaseSpace))));
+            return (Status)(KvmlibNative.kvmDeviceFormatDisk(h.handle, filesystem, unchecked((uint)(reserveSpace)), unchecked((uint)(dbaseSpace))));
         }
 
         [Obsolete("use LogFileDismount instead")]
