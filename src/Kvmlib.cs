@@ -1,8 +1,5 @@
 using System;
-using System.Runtime.Versioning;
 using System.Runtime.InteropServices;
-
-using FILETIME = System.Runtime.InteropServices.ComTypes.FILETIME;
 
 namespace Kvaser.Kvmlib
 {
